@@ -1,0 +1,630 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using System.IO;
+using System.Text;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+using System.Timers;
+using System.Reflection.Emit;
+
+using Aspose.Words;
+using Aspose.Words.Saving;
+using SautinSoft;
+using Microsoft.Win32;
+using Aspose.Html;
+
+namespace DOCXMigrator
+{
+    public partial class MainWindow : Form
+    {
+public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
+{
+    try
+    {
+        Aspose.Email.Mapi.MapiMessage mapiMessage = null;
+        StreamReader objstrRTFRead = null;
+
+        string strFileName = string.Empty;
+        int intFileName = strTreePath.LastIndexOf('\\');
+
+        if (intFileName != -1)
+        {
+            intFileName = intFileName + 1;
+            strFileName = strTreePath.ToString().Substring(intFileName);
+            intFileName = strFileName.ToString().LastIndexOf('.');
+
+            if (intFileName != -1)
+                strFileName = strFileName.ToString().Substring(0, intFileName);
+        }
+
+        string strConversionPath = folderPath + @"eBookConverter_" + num.ToString() + @"\\Converted.doc";
+        
+        if (iSavingType > 3 && iSavingType < 12)
+        {
+            try
+            {
+                string strPDFPath = folderPath + @"eBookConverter_" + num.ToString() + @"\\Converted.pdf";
+
+                //Create PDF document 
+                using (var fileStream = System.IO.File.OpenRead(strTreePath))
+                using (var pdfDevice = new Aspose.Html.Rendering.Pdf.PdfDevice(strPDFPath))
+                using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+                {
+                    epubRenderer.Render(pdfDevice, fileStream);
+                }
+
+                pdfFocus.OpenPdf(strPDFPath);
+
+                if (pdfFocus.PageCount > 0)
+                {
+                    int intResult = pdfFocus.ToWord(strConversionPath);
+                    strTreePath = strConversionPath;
+                }
+
+                pdfFocus.ClosePdf();
+
+                try
+                {
+                    File.Delete(strPDFPath);
+                }
+                catch
+                {
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        deleteTempFiles(num);
+
+        if (iSavingType == 0) //Word to PDF
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.pdf";
+
+            //Create PDF document 
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var pdfDevice = new Aspose.Html.Rendering.Pdf.PdfDevice(strPDFPath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            {
+                epubRenderer.Render(pdfDevice, fileStream);
+            }
+
+            if (File.Exists(strPDFPath) && is_remove_empty_pages)
+            {
+                string outFile = System.IO.Path.GetTempPath();
+                outFile = outFile + @"eBookConverter_" + num.ToString() + @"\\Converted.pdf";
+
+                manipulatePdf(strPDFPath, outFile);
+
+                if (File.Exists(outFile))
+                {
+                    File.Delete(strPDFPath);
+                    File.Copy(outFile, strPDFPath, true);
+                }
+            }
+        }
+        else if (iSavingType == 1) //Word to HTML
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.pdf";
+
+            //Create PDF document 
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var pdfDevice = new Aspose.Html.Rendering.Pdf.PdfDevice(strPDFPath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            {
+                epubRenderer.Render(pdfDevice, fileStream);
+            }
+
+            if (File.Exists(strPDFPath) && is_remove_empty_pages)
+            {
+                string outFile = System.IO.Path.GetTempPath();
+                outFile = outFile + @"eBookConverter_" + num.ToString() + @"\\Converted.pdf";
+                
+                manipulatePdf(strPDFPath, outFile);
+                
+                if (File.Exists(outFile))
+                {
+                    File.Delete(strPDFPath);
+                    File.Copy(outFile, strPDFPath, true);
+                }
+            }
+
+            string strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.htm";
+
+            if (File.Exists(strOutputPath))
+                strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.htm";
+
+            pdfFocus.OpenPdf(strPDFPath);
+
+            if (pdfFocus.PageCount > 0)
+            {
+                int intResult = pdfFocus.ToHtml(strOutputPath);
+            }
+
+            pdfFocus.ClosePdf();
+
+            try
+            {
+                File.Delete(strPDFPath);
+            }
+            catch
+            {
+            }
+            
+        }
+        else if (iSavingType == 2) //Word to Text
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.pdf";
+
+            //Create PDF document 
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var pdfDevice = new Aspose.Html.Rendering.Pdf.PdfDevice(strPDFPath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            {
+                epubRenderer.Render(pdfDevice, fileStream);
+            }
+
+            if (File.Exists(strPDFPath) && is_remove_empty_pages)
+            {
+                string outFile = System.IO.Path.GetTempPath();
+                outFile = outFile + @"eBookConverter_" + num.ToString() + @"\\Converted.pdf";
+
+                manipulatePdf(strPDFPath, outFile);
+
+                if (File.Exists(outFile))
+                {
+                    File.Delete(strPDFPath);
+                    File.Copy(outFile, strPDFPath, true);
+                }
+            }
+
+            string strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.txt";
+
+            if (File.Exists(strOutputPath))
+                strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.txt";
+
+            pdfFocus.OpenPdf(strPDFPath);
+
+            if (pdfFocus.PageCount > 0)
+            {
+                int intResult = pdfFocus.ToText(strOutputPath);
+            }
+
+            pdfFocus.ClosePdf();
+
+            try
+            {
+                File.Delete(strPDFPath);
+            }
+            catch
+            {
+            }         
+        }
+        else if (iSavingType == 3) //Word to RTF
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.pdf";
+
+            //Create PDF document 
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var pdfDevice = new Aspose.Html.Rendering.Pdf.PdfDevice(strPDFPath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            {
+                epubRenderer.Render(pdfDevice, fileStream);
+            }
+
+            if (File.Exists(strPDFPath) && is_remove_empty_pages)
+            {
+                string outFile = System.IO.Path.GetTempPath();
+                outFile = outFile + @"eBookConverter_" + num.ToString() + @"\\Converted.pdf";
+
+                manipulatePdf(strPDFPath, outFile);
+
+                if (File.Exists(outFile))
+                {
+                    File.Delete(strPDFPath);
+                    File.Copy(outFile, strPDFPath, true);
+                }
+            }
+
+            string strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
+
+            if (File.Exists(strOutputPath))
+                strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.rtf";
+
+            pdfFocus.OpenPdf(strPDFPath);
+
+            if (pdfFocus.PageCount > 0)
+            {
+                pdfFocus.WordOptions.Format = SautinSoft.PdfFocus.CWordOptions.eWordDocument.Rtf;
+
+                //Convert a PDF file to Microsoft Word... 
+                int intResult = pdfFocus.ToWord(strOutputPath);
+            }
+
+            pdfFocus.ClosePdf();
+
+            try
+            {
+                File.Delete(strPDFPath);
+            }
+            catch
+            {
+            }         
+        }
+        else if (iSavingType == 4) //Word to EML
+        {
+            string strEMLPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
+            try
+            {
+                Document doc = new Document(strTreePath);
+                doc.Save(strEMLPath, Aspose.Words.SaveFormat.Rtf);
+            }
+            catch
+            {
+            }
+
+            if (File.Exists(strEMLPath))
+            {
+                objstrRTFRead = new StreamReader(strEMLPath, Encoding.UTF8);
+                mapiMessage = Aspose.Email.Mapi.MapiMessage.FromFile(Application.StartupPath + @"//eml_converter.msg");
+                mapiMessage.BodyRtf = objstrRTFRead.ReadToEnd();
+                mapiMessage.Subject = strFileName;
+                mapiMessage.SetMessageFlags(Aspose.Email.Mapi.MapiMessageFlags.MSGFLAG_SUBMIT);
+
+                objstrRTFRead.Close();
+                
+                string strEMLPath1 = folderPath + @"eBookConverter_" + num.ToString() + @"\\Converted.msg";
+                mapiMessage.Save(strEMLPath1);
+
+                if (File.Exists(strEMLPath1))
+                {
+                    Aspose.Email.MailMessage eml = Aspose.Email.MailMessage.Load(strEMLPath1);
+                    eml.Date = System.DateTime.Now;
+                    eml.From = txtEmailAddress.Text;
+
+                    string strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.eml";
+
+                    eml.Save(strOutputPath, Aspose.Email.SaveOptions.DefaultEml);
+                }
+
+                try
+                {
+                    File.Delete(strEMLPath);
+                    File.Delete(strEMLPath1);
+                }
+                catch
+                {
+                }
+            }
+
+
+        }
+        else if (iSavingType == 5) //Word to MSG
+        {
+            string strEMLPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
+            try
+            {
+                Document doc = new Document(strTreePath);
+                doc.Save(strEMLPath, Aspose.Words.SaveFormat.Rtf);
+            }
+            catch
+            {
+            }
+
+            if (File.Exists(strEMLPath))
+            {
+                objstrRTFRead = new StreamReader(strEMLPath, Encoding.UTF8);
+                mapiMessage = Aspose.Email.Mapi.MapiMessage.FromFile(Application.StartupPath + @"//eml_converter.msg");
+                mapiMessage.BodyRtf = objstrRTFRead.ReadToEnd();
+                mapiMessage.Subject = strFileName;
+                mapiMessage.SetMessageFlags(Aspose.Email.Mapi.MapiMessageFlags.MSGFLAG_SUBMIT);
+
+                objstrRTFRead.Close();
+
+                string strEMLPath1 = folderPath + @"eBookConverter_" + num.ToString() + @"\\Converted.msg";
+                mapiMessage.Save(strEMLPath1);
+
+                if (File.Exists(strEMLPath1))
+                {
+                    Aspose.Email.MailMessage eml = Aspose.Email.MailMessage.Load(strEMLPath1);
+                    eml.Date = System.DateTime.Now;
+                    eml.From = txtEmailAddress.Text;
+
+                    string strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.msg";
+
+                    eml.Save(strOutputPath, Aspose.Email.SaveOptions.DefaultMsgUnicode);
+                }
+
+                try
+                {
+                    File.Delete(strEMLPath);
+                    File.Delete(strEMLPath1);
+                }
+                catch
+                {
+                }
+            }
+
+
+        }
+        else if (iSavingType == 6) //Word to PST
+        {
+            string strPSTPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
+            try
+            {
+                Document doc = new Document(strTreePath);
+                doc.Save(strPSTPath, Aspose.Words.SaveFormat.Rtf);
+            }
+            catch
+            {
+            }
+
+            if (File.Exists(strPSTPath))
+            {
+                objstrRTFRead = new StreamReader(strPSTPath, Encoding.UTF8);
+                mapiMessage = Aspose.Email.Mapi.MapiMessage.FromFile(Application.StartupPath + @"//eml_converter.msg");
+                mapiMessage.BodyRtf = objstrRTFRead.ReadToEnd();
+                mapiMessage.Subject = strFileName;
+                mapiMessage.SetMessageFlags(Aspose.Email.Mapi.MapiMessageFlags.MSGFLAG_SUBMIT);
+
+                objstrRTFRead.Close();
+
+                string strEMLPath1 = folderPath + @"eBookConverter_" + num.ToString() + @"\\Converted.msg";
+                mapiMessage.Save(strEMLPath1);
+
+                if (File.Exists(strEMLPath1))
+                {
+                    Aspose.Email.MailMessage eml = Aspose.Email.MailMessage.Load(strEMLPath1);
+                    eml.Date = System.DateTime.Now;
+                    eml.From = txtEmailAddress.Text;
+
+                    Aspose.Email.Mapi.MapiMessage mapiMsg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(eml);
+                    folderInfo_Write.AddMessage(mapiMsg);
+                }
+
+                try
+                {
+                    File.Delete(strPSTPath);
+                    File.Delete(strEMLPath1);
+                }
+                catch
+                {
+                }
+            }
+
+
+        }
+        else if (iSavingType == 7) //Word to XPS
+        {
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.docm";
+            Document word = new Document(strTreePath);
+
+            if (is_remove_empty_pages)
+                modifyHyperLinks(word, Application.StartupPath);
+
+            word.Save(strWordPath, Aspose.Words.SaveFormat.Xps);
+        }
+        else if (iSavingType == 8) //Word to MHTML
+        {
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.dotx";
+            Document word = new Document(strTreePath);
+
+            if (is_remove_empty_pages)
+                modifyHyperLinks(word, Application.StartupPath);
+
+            word.Save(strWordPath, Aspose.Words.SaveFormat.Mhtml);
+        }
+        else if (iSavingType == 9) //Word to EMF
+        {
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.dotm";
+
+            Document word = new Document(strTreePath);
+
+            if (is_remove_empty_pages)
+                modifyHyperLinks(word, Application.StartupPath);
+
+            word.Save(strWordPath, Aspose.Words.SaveFormat.Emf);
+        }
+        else if (iSavingType == 10) //Word to OpenXPS
+        {
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.odt";
+
+            Document word = new Document(strTreePath);
+
+            if (is_remove_empty_pages)
+                modifyHyperLinks(word, Application.StartupPath);
+
+            word.Save(strWordPath, Aspose.Words.SaveFormat.OpenXps);
+        }
+        else if (iSavingType == 11) //Word to PNG
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.xps";
+
+            if (File.Exists(strPDFPath))
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.xps";
+
+            Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Png);
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            {
+                epubRenderer.Render(imageDevice, fileStream);
+            }
+        }
+        else if (iSavingType == 12) //Word to TIFF
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.bmp";
+
+            if (File.Exists(strPDFPath))
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.bmp";
+
+            Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Tiff);
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            {
+                epubRenderer.Render(imageDevice, fileStream);
+            }
+        }
+        else if (iSavingType == 13) //Word to GIF
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.gif";
+
+            if (File.Exists(strPDFPath))
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.gif";
+
+            Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Gif);
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            {
+                epubRenderer.Render(imageDevice, fileStream);
+            }
+        }
+        else if (iSavingType == 14) //Word to BMP
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.emf";
+
+            if (File.Exists(strPDFPath))
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.emf";
+
+            Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Bmp);
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            {
+                epubRenderer.Render(imageDevice, fileStream);
+            }
+        }
+        else if (iSavingType == 15) //Word to WEBP
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.png";
+
+            if (File.Exists(strPDFPath))
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.png";
+
+            Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Webp);
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            {
+                epubRenderer.Render(imageDevice, fileStream);
+            }
+        }
+        else if (iSavingType == 16) //Word to PDF to Word DOC
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.pdf";
+
+            //Create PDF document 
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var pdfDevice = new Aspose.Html.Rendering.Pdf.PdfDevice(strPDFPath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            {
+                epubRenderer.Render(pdfDevice, fileStream);
+            }
+
+            if (File.Exists(strPDFPath) && is_remove_empty_pages)
+            {
+                string outFile = System.IO.Path.GetTempPath();
+                outFile = outFile + @"eBookConverter_" + num.ToString() + @"\\Converted.pdf";
+
+                manipulatePdf(strPDFPath, outFile);
+
+                if (File.Exists(outFile))
+                {
+                    File.Delete(strPDFPath);
+                    File.Copy(outFile, strPDFPath, true);
+                }
+            }
+
+            string strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.doc";
+
+            if (File.Exists(strOutputPath))
+                strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.doc";
+
+            pdfFocus.OpenPdf(strPDFPath);
+
+            if (pdfFocus.PageCount > 0)
+            {
+                int intResult = pdfFocus.ToWord(strOutputPath);
+            }
+
+            pdfFocus.ClosePdf();
+
+            try
+            {
+                File.Delete(strPDFPath);
+            }
+            catch
+            {
+            }
+        }
+        else if (iSavingType == 17) //Word to PDF to DOCX
+        {
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.pdf";
+
+            //Create PDF document 
+            using (var fileStream = System.IO.File.OpenRead(strTreePath))
+            using (var pdfDevice = new Aspose.Html.Rendering.Pdf.PdfDevice(strPDFPath))
+            using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
+            {
+                epubRenderer.Render(pdfDevice, fileStream);
+            }
+
+            if (File.Exists(strPDFPath) && is_remove_empty_pages)
+            {
+                string outFile = System.IO.Path.GetTempPath();
+                outFile = outFile + @"eBookConverter_" + num.ToString() + @"\\Converted.pdf";
+
+                manipulatePdf(strPDFPath, outFile);
+
+                if (File.Exists(outFile))
+                {
+                    File.Delete(strPDFPath);
+                    File.Copy(outFile, strPDFPath, true);
+                }
+            }
+
+            string strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.docx";
+
+            if (File.Exists(strOutputPath))
+                strOutputPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.docx";
+
+            pdfFocus.OpenPdf(strPDFPath);
+
+            if (pdfFocus.PageCount > 0)
+            {
+                pdfFocus.WordOptions.Format = SautinSoft.PdfFocus.CWordOptions.eWordDocument.Docx;
+
+                //Convert a PDF file to Microsoft Word... 
+                int intResult = pdfFocus.ToWord(strOutputPath);
+            }
+
+            pdfFocus.ClosePdf();
+            try
+            {
+                File.Delete(strPDFPath);
+            }
+            catch
+            {
+            }
+        }
+
+        if (File.Exists(strConversionPath))
+        {
+            try
+            {
+                File.Delete(strConversionPath);
+            }
+            catch
+            {
+            }
+        }
+    }
+    catch { }
+}
+
+    }
+}
