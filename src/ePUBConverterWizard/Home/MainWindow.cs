@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
@@ -9,7 +10,6 @@ using System.Timers;
 using System.Reflection.Emit;
 
 using Aspose.Words;
-using Aspose.Words.Saving;
 using SautinSoft;
 using Microsoft.Win32;
 using Aspose.Html;
@@ -26,7 +26,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         StreamReader objstrRTFRead = null;
 
         string strFileName = string.Empty;
-        int intFileName = strTreePath.LastIndexOf('\\');
+        int intFileName = strTreePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 
         if (intFileName != -1)
         {
@@ -625,6 +625,104 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
     }
     catch { }
 }
+
+
+        private PdfFocus pdfFocus = new PdfFocus();
+        private bool is_remove_empty_pages = false;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void btnAddFiles_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog dlgOpen = new OpenFileDialog();
+            dlgOpen.Filter = "ePUB files (*.epub)|*.epub";
+            dlgOpen.Multiselect = true;
+
+            if (dlgOpen.ShowDialog() == DialogResult.OK)
+                lstFiles.Items.AddRange(dlgOpen.FileNames);
+        }
+
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            FolderBrowserDialog dlgFolder = new FolderBrowserDialog();
+
+            if (dlgFolder.ShowDialog() == DialogResult.OK)
+                txtOutputFolder.Text = dlgFolder.SelectedPath;
+        }
+
+        private void chkRemoveEmptyPages_CheckedChanged(object sender, EventArgs e)
+        {
+            is_remove_empty_pages = chkRemoveEmptyPages.Checked;
+        }
+
+        private void btnConvert_Click(object sender, EventArgs e)
+        {
+            if (lstFiles.Items.Count == 0 || txtOutputFolder.Text.Trim() == string.Empty)
+            {
+                lblStatus.Text = "Add ePUB files and choose an output folder first.";
+                return;
+            }
+
+            string folderPath = txtOutputFolder.Text.Trim().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            int iSavingType = cmbFormat.SelectedIndex;
+            int num = 0;
+
+            foreach (string strTreePath in lstFiles.Items)
+            {
+                num++;
+                string strBookFolder = folderPath + @"eBookConverter_" + Path.GetFileNameWithoutExtension(strTreePath);
+
+                Directory.CreateDirectory(folderPath + @"eBookConverter_" + num.ToString());
+                if (Directory.Exists(strBookFolder))
+                    Directory.CreateDirectory(Path.Combine(strBookFolder, @"Converted_" + num.ToString()));
+                Directory.CreateDirectory(strBookFolder);
+
+                ReadFolderStructure(num, iSavingType, null, folderPath, strTreePath, Path.GetDirectoryName(strTreePath));
+            }
+
+            lblStatus.Text = num.ToString() + " file(s) converted to " + cmbFormat.Text + " in " + folderPath;
+        }
+
+        private void deleteTempFiles(int num)
+        {
+            string strTempPath = Path.GetTempPath() + @"eBookConverter_" + num.ToString();
+
+            if (Directory.Exists(strTempPath))
+                Directory.Delete(strTempPath, true);
+
+            Directory.CreateDirectory(strTempPath);
+        }
+
+        private void manipulatePdf(string strInputPath, string strOutputPath)
+        {
+            using (UglyToad.PdfPig.PdfDocument document = UglyToad.PdfPig.PdfDocument.Open(strInputPath))
+            {
+                UglyToad.PdfPig.Writer.PdfDocumentBuilder builder = new UglyToad.PdfPig.Writer.PdfDocumentBuilder();
+
+                foreach (UglyToad.PdfPig.Content.Page page in document.GetPages())
+                {
+                    if (page.Letters.Count > 0 || page.GetImages().GetEnumerator().MoveNext())
+                        builder.AddPage(document, page.Number);
+                }
+
+                File.WriteAllBytes(strOutputPath, builder.Build());
+            }
+        }
+
+        private void modifyHyperLinks(Document word, string strPath)
+        {
+            foreach (Aspose.Words.Fields.FieldHyperlink hyperlink in word.Range.Fields.OfType<Aspose.Words.Fields.FieldHyperlink>())
+            {
+                Uri uri;
+                string strAddress = hyperlink.Address;
+
+                if (!string.IsNullOrEmpty(strAddress) && !Uri.TryCreate(strAddress, UriKind.Absolute, out uri) && !Path.IsPathRooted(strAddress))
+                    hyperlink.Address = Path.Combine(strPath, strAddress);
+            }
+        }
 
     }
 }

@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using DOCXMigrator;
+using UglyToad.PdfPig;
+using Xunit;
+
+namespace DOCXMigrator.Tests
+{
+    public class ConverterTests
+    {
+        private readonly string strFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ePUBConverterTests", Guid.NewGuid().ToString("N"))).FullName;
+
+        private string WriteEpub(string strName, params string[] documents)
+        {
+            string strPath = Path.Combine(strFolder, strName + ".epub");
+            string strManifest = string.Empty;
+            string strSpine = string.Empty;
+
+            using (ZipArchive zip = new ZipArchive(File.Create(strPath), ZipArchiveMode.Create))
+            {
+                Action<string, string> add = (strEntry, strText) =>
+                {
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry(strEntry).Open()))
+                        writer.Write(strText);
+                };
+                add("mimetype", "application/epub+zip");
+                add("META-INF/container.xml", "<?xml version=\"1.0\"?><container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles><rootfile full-path=\"content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>");
+                for (int i = 0; i < documents.Length; i++)
+                {
+                    add("c" + i + ".xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\"><head><title>" + strName + "</title></head><body>" + documents[i] + "</body></html>");
+                    strManifest += "<item id=\"c" + i + "\" href=\"c" + i + ".xhtml\" media-type=\"application/xhtml+xml\"/>";
+                    strSpine += "<itemref idref=\"c" + i + "\"/>";
+                }
+                add("content.opf", "<?xml version=\"1.0\"?><package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\" unique-identifier=\"id\"><metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>" + strName + "</dc:title><dc:identifier id=\"id\">" + strName + "</dc:identifier></metadata><manifest>" + strManifest + "</manifest><spine>" + strSpine + "</spine></package>");
+            }
+            return strPath;
+        }
+
+        private MainWindow Convert(int iSavingType, bool blnRemoveEmptyPages, params string[] files)
+        {
+            MainWindow window = new MainWindow();
+            window.Show();
+            window.lstFiles.Items.AddRange(files);
+            window.txtOutputFolder.Text = Path.Combine(strFolder, "out");
+            window.cmbFormat.SelectedIndex = iSavingType;
+            window.chkRemoveEmptyPages.Checked = blnRemoveEmptyPages;
+            window.btnConvert.PerformClick();
+            window.Close();
+            return window;
+        }
+
+        private string Output(string strBook, string strFile)
+        {
+            return Path.Combine(strFolder, "out", "eBookConverter_" + strBook, strFile);
+        }
+
+        private static string PdfText(string strPath)
+        {
+            using (PdfDocument document = PdfDocument.Open(strPath))
+                return string.Join(" ", document.GetPages().Select(page => page.Text));
+        }
+
+        [Fact]
+        public void ConvertsEachBookToPdf()
+        {
+            Convert(0, false, WriteEpub("moby", "<p>Call me Ishmael.</p>"), WriteEpub("alice", "<p>Alice was beginning</p>"));
+
+            Assert.StartsWith("%PDF", File.ReadAllText(Output("moby", "Converted.pdf")));
+            Assert.Contains("Ishmael", PdfText(Output("moby", "Converted.pdf")));
+            Assert.Contains("Alice", PdfText(Output("alice", "Converted.pdf")));
+        }
+
+        [Fact]
+        public void RemoveEmptyPagesDropsThePageOfAnEmptyDocument()
+        {
+            string strBook = WriteEpub("blank", "<p> </p>", "<p>Text after the cover.</p>");
+
+            Convert(0, false, strBook);
+            int intPages = PdfDocument.Open(Output("blank", "Converted.pdf")).NumberOfPages;
+            Directory.Delete(Path.Combine(strFolder, "out"), true);
+            Convert(0, true, strBook);
+
+            Assert.Equal(2, intPages);
+            Assert.Equal(1, PdfDocument.Open(Output("blank", "Converted.pdf")).NumberOfPages);
+        }
+
+        [Fact]
+        public void FileThatIsNotAnEpubWritesNothingAndTheNextStillConverts()
+        {
+            Assert.Contains("first", Convert(0, false).lblStatus.Text);
+
+            string strBad = Path.Combine(strFolder, "notes.epub");
+            File.WriteAllText(strBad, "not a book");
+            Convert(0, false, strBad, WriteEpub("next", "<p>Still here</p>"));
+
+            Assert.False(File.Exists(Output("notes", "Converted.pdf")));
+            Assert.Contains("Still", PdfText(Output("next", "Converted.pdf")));
+        }
+    }
+}
