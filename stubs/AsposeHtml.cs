@@ -1,5 +1,6 @@
 // Stand-in for Aspose.Html, which is not served here: EpubRenderer and its PDF and image devices.
-// The book is read with VersOne.Epub, the PDF is written with PdfPig in DejaVu Sans.
+// The book is read with VersOne.Epub, the PDF is written with PdfPig in DejaVu Sans, the images are drawn
+// with System.Drawing, WebP is saved with SixLabors.ImageSharp.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -139,7 +140,28 @@ namespace Aspose.Html.Rendering.Image
 
         internal override void Save()
         {
-            throw new NotImplementedException();
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(794, 1123))
+            {
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
+                using (System.Drawing.Font font = new System.Drawing.Font("DejaVu Sans", 10))
+                {
+                    graphics.Clear(System.Drawing.Color.White);
+                    graphics.DrawString(string.Join("\n", Pages), font, System.Drawing.Brushes.Black, new System.Drawing.RectangleF(48, 48, 698, 1027));
+                }
+                using (FileStream stream = File.Create(OutputPath))
+                {
+                    if (options.Format == ImageFormat.Webp)
+                    {
+                        MemoryStream png = new MemoryStream();
+                        bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        png.Position = 0;
+                        using (SixLabors.ImageSharp.Image image = SixLabors.ImageSharp.Image.Load(png))
+                            SixLabors.ImageSharp.ImageExtensions.SaveAsWebp(image, stream);
+                    }
+                    else
+                        bitmap.Save(stream, new[] { System.Drawing.Imaging.ImageFormat.Png, System.Drawing.Imaging.ImageFormat.Tiff, System.Drawing.Imaging.ImageFormat.Gif, System.Drawing.Imaging.ImageFormat.Bmp }[(int)options.Format]);
+                }
+            }
         }
     }
 }

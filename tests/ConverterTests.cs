@@ -47,6 +47,7 @@ namespace DOCXMigrator.Tests
             window.txtOutputFolder.Text = Path.Combine(strFolder, "out");
             window.cmbFormat.SelectedIndex = iSavingType;
             window.chkRemoveEmptyPages.Checked = blnRemoveEmptyPages;
+            window.txtEmailAddress.Text = "reader@example.com";
             window.btnConvert.PerformClick();
             window.Close();
             return window;
@@ -55,6 +56,18 @@ namespace DOCXMigrator.Tests
         private string Output(string strBook, string strFile)
         {
             return Path.Combine(strFolder, "out", "eBookConverter_" + strBook, strFile);
+        }
+
+        private static string ReadBack(string strPath)
+        {
+            string strText = File.ReadAllText(strPath, Encoding.GetEncoding(28591));
+            if (strText.StartsWith("PK"))
+            {
+                using (ZipArchive zip = ZipFile.OpenRead(strPath))
+                    foreach (ZipArchiveEntry entry in zip.Entries)
+                        strText += new StreamReader(entry.Open()).ReadToEnd();
+            }
+            return strText;
         }
 
         private static string PdfText(string strPath)
@@ -71,6 +84,38 @@ namespace DOCXMigrator.Tests
             Assert.StartsWith("%PDF", File.ReadAllText(Output("moby", "Converted.pdf")));
             Assert.Contains("Ishmael", PdfText(Output("moby", "Converted.pdf")));
             Assert.Contains("Alice", PdfText(Output("alice", "Converted.pdf")));
+        }
+
+        [Theory]
+        [InlineData(1, "Converted.htm", "<!DOCTYPE html", "Ishmael")]
+        [InlineData(2, "Converted.txt", "Call me Ishmael.")]
+        [InlineData(3, "Converted.rtf", "{\\rtf1", "Ishmael")]
+        [InlineData(11, "Converted.png", "\u0089PNG")]
+        [InlineData(12, "Converted.tiff", "II*")]
+        [InlineData(13, "Converted.gif", "GIF8")]
+        [InlineData(14, "Converted.bmp", "BM")]
+        [InlineData(15, "Converted.webp", "RIFF", "WEBP")]
+        [InlineData(16, "Converted.doc", "{\\rtf1", "Ishmael")]
+        [InlineData(17, "Converted.docx", "PK", "Ishmael")]
+        public void ConvertsToEachFormat(int iSavingType, string strFile, string strSignature, params string[] words)
+        {
+            Convert(iSavingType, false, WriteEpub("moby", "<p>Call me Ishmael.</p>"));
+            string strText = ReadBack(Output("moby", strFile));
+
+            Assert.StartsWith(strSignature, strText);
+            foreach (string strWord in words)
+                Assert.Contains(strWord, strText);
+        }
+
+        [Fact]
+        public void SecondRunOfTheSameBookLandsInItsOwnFolder()
+        {
+            string strBook = WriteEpub("moby", "<p>Call me Ishmael.</p>");
+            Convert(1, false, strBook);
+            Convert(1, false, strBook);
+
+            Assert.True(File.Exists(Output("moby", "Converted.htm")));
+            Assert.Contains("Ishmael", File.ReadAllText(Output("moby", Path.Combine("Converted_1", "Converted.htm"))));
         }
 
         [Fact]

@@ -40,7 +40,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
         string strConversionPath = folderPath + @"eBookConverter_" + num.ToString() + @"\\Converted.doc";
         
-        if (iSavingType > 3 && iSavingType < 12)
+        if (iSavingType > 3 && iSavingType < 11)
         {
             try
             {
@@ -440,10 +440,10 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 11) //Word to PNG
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.xps";
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.png";
 
             if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.xps";
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.png";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Png);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
@@ -455,10 +455,10 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 12) //Word to TIFF
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.bmp";
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.tiff";
 
             if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.bmp";
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.tiff";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Tiff);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
@@ -485,10 +485,10 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 14) //Word to BMP
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.emf";
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.bmp";
 
             if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.emf";
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.bmp";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Bmp);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
@@ -500,10 +500,10 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 15) //Word to WEBP
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.png";
+            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.webp";
 
             if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.png";
+                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.webp";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Webp);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
