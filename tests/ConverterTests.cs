@@ -90,6 +90,10 @@ namespace DOCXMigrator.Tests
         [InlineData(1, "Converted.htm", "<!DOCTYPE html", "Ishmael")]
         [InlineData(2, "Converted.txt", "Call me Ishmael.")]
         [InlineData(3, "Converted.rtf", "{\\rtf1", "Ishmael")]
+        [InlineData(7, "Converted.xps", "PK", "FixedDocumentSequence", "xps/2005/06", "Ishmael")]
+        [InlineData(8, "Converted.mht", "", "MIME-Version: 1.0", "multipart/related", "Ishmael")]
+        [InlineData(9, "Converted.emf", "\u0001\0\0\0", " EMF", "I\0s\0h\0m\0a\0e\0l")]
+        [InlineData(10, "Converted.oxps", "PK", "FixedDocumentSequence", "oxps/v1.0", "Ishmael")]
         [InlineData(11, "Converted.png", "\u0089PNG")]
         [InlineData(12, "Converted.tiff", "II*")]
         [InlineData(13, "Converted.gif", "GIF8")]
@@ -105,6 +109,17 @@ namespace DOCXMigrator.Tests
             Assert.StartsWith(strSignature, strText);
             foreach (string strWord in words)
                 Assert.Contains(strWord, strText);
+        }
+
+        [Fact]
+        public void ModifyHyperLinksMakesOnlyRelativeLinksAbsolute()
+        {
+            string strPath = Path.Combine(strFolder, "links.rtf");
+            File.WriteAllText(strPath, "{\\rtf1\\ansi {\\field{\\*\\fldinst HYPERLINK \"notes.html\"}{\\fldrslt notes}} {\\field{\\*\\fldinst HYPERLINK \"https://example.com/\"}{\\fldrslt site}}\\par}");
+            Aspose.Words.Document word = new Aspose.Words.Document(strPath);
+            new MainWindow().modifyHyperLinks(word, strFolder);
+
+            Assert.Equal(new[] { Path.Combine(strFolder, "notes.html"), "https://example.com/" }, word.Range.Fields.Select(link => link.Address));
         }
 
         [Fact]

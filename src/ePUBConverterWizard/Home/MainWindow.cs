@@ -398,7 +398,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 7) //Word to XPS
         {
-            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.docm";
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.xps";
             Document word = new Document(strTreePath);
 
             if (is_remove_empty_pages)
@@ -408,7 +408,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 8) //Word to MHTML
         {
-            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.dotx";
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.mht";
             Document word = new Document(strTreePath);
 
             if (is_remove_empty_pages)
@@ -418,7 +418,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 9) //Word to EMF
         {
-            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.dotm";
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.emf";
 
             Document word = new Document(strTreePath);
 
@@ -429,7 +429,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 10) //Word to OpenXPS
         {
-            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.odt";
+            string strWordPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.oxps";
 
             Document word = new Document(strTreePath);
 
@@ -712,7 +712,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             }
         }
 
-        private void modifyHyperLinks(Document word, string strPath)
+        internal void modifyHyperLinks(Document word, string strPath)
         {
             foreach (Aspose.Words.Fields.FieldHyperlink hyperlink in word.Range.Fields.OfType<Aspose.Words.Fields.FieldHyperlink>())
             {
