@@ -13,6 +13,14 @@ namespace DOCXMigrator.Tests
     {
         private readonly string strFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ePUBConverterTests", Guid.NewGuid().ToString("N"))).FullName;
 
+        private string strEmailAddress = "reader@example.com";
+
+        public ConverterTests()
+        {
+            // The e-mail jobs load their template from the program's folder, which is the test host's here.
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "eml_converter.msg"), Path.Combine(System.Windows.Forms.Application.StartupPath, "eml_converter.msg"), true);
+        }
+
         private string WriteEpub(string strName, params string[] documents)
         {
             string strPath = Path.Combine(strFolder, strName + ".epub");
@@ -47,7 +55,7 @@ namespace DOCXMigrator.Tests
             window.txtOutputFolder.Text = Path.Combine(strFolder, "out");
             window.cmbFormat.SelectedIndex = iSavingType;
             window.chkRemoveEmptyPages.Checked = blnRemoveEmptyPages;
-            window.txtEmailAddress.Text = "reader@example.com";
+            window.txtEmailAddress.Text = strEmailAddress;
             window.btnConvert.PerformClick();
             window.Close();
             return window;
@@ -90,6 +98,8 @@ namespace DOCXMigrator.Tests
         [InlineData(1, "Converted.htm", "<!DOCTYPE html", "Ishmael")]
         [InlineData(2, "Converted.txt", "Call me Ishmael.")]
         [InlineData(3, "Converted.rtf", "{\\rtf1", "Ishmael")]
+        [InlineData(4, "Converted.eml", "From: reader@example.com", "Subject: moby", "Ishmael")]
+        [InlineData(5, "Converted.msg", "\u00D0\u00CF\u0011\u00E0")]
         [InlineData(7, "Converted.xps", "PK", "FixedDocumentSequence", "xps/2005/06", "Ishmael")]
         [InlineData(8, "Converted.mht", "", "MIME-Version: 1.0", "multipart/related", "Ishmael")]
         [InlineData(9, "Converted.emf", "\u0001\0\0\0", " EMF", "I\0s\0h\0m\0a\0e\0l")]
@@ -109,6 +119,26 @@ namespace DOCXMigrator.Tests
             Assert.StartsWith(strSignature, strText);
             foreach (string strWord in words)
                 Assert.Contains(strWord, strText);
+        }
+
+        [Fact]
+        public void PstOfTwoBooksHoldsTwoMessages()
+        {
+            Convert(6, false, WriteEpub("moby", "<p>Call me Ishmael.</p>"), WriteEpub("alice", "<p>Alice</p>"));
+            string strPath = Path.Combine(strFolder, "out", "Converted.pst");
+
+            Assert.StartsWith("\u00D0\u00CF\u0011\u00E0", ReadBack(strPath));
+            using (OpenMcdf.RootStorage storage = OpenMcdf.RootStorage.OpenRead(strPath))
+                Assert.Equal(2, storage.EnumerateEntries().Count());
+        }
+
+        [Fact]
+        public void EmptySenderAddressStillWritesTheEml()
+        {
+            strEmailAddress = string.Empty;
+            Convert(4, false, WriteEpub("moby", "<p>Call me Ishmael.</p>"));
+
+            Assert.Contains("Subject: moby", ReadBack(Output("moby", "Converted.eml")));
         }
 
         [Fact]

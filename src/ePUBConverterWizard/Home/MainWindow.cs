@@ -669,6 +669,10 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             string folderPath = txtOutputFolder.Text.Trim().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             int iSavingType = cmbFormat.SelectedIndex;
             int num = 0;
+            Aspose.Email.Storage.Pst.PersonalStorage personalStorage = null;
+
+            if (iSavingType == 6)
+                personalStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(folderPath + @"Converted.pst", Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
 
             foreach (string strTreePath in lstFiles.Items)
             {
@@ -680,8 +684,11 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
                     Directory.CreateDirectory(Path.Combine(strBookFolder, @"Converted_" + num.ToString()));
                 Directory.CreateDirectory(strBookFolder);
 
-                ReadFolderStructure(num, iSavingType, null, folderPath, strTreePath, Path.GetDirectoryName(strTreePath));
+                ReadFolderStructure(num, iSavingType, personalStorage == null ? null : personalStorage.RootFolder, folderPath, strTreePath, Path.GetDirectoryName(strTreePath));
             }
+
+            if (personalStorage != null)
+                personalStorage.Dispose();
 
             lblStatus.Text = num.ToString() + " file(s) converted to " + cmbFormat.Text + " in " + folderPath;
         }
