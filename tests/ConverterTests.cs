@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using DOCXMigrator;
 using UglyToad.PdfPig;
 using Xunit;
 

@@ -690,7 +690,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             if (personalStorage != null)
                 personalStorage.Dispose();
 
-            lblStatus.Text = num.ToString() + " file(s) converted to " + cmbFormat.Text + " in " + folderPath;
+            lblStatus.Text = num.ToString() + " file(s) processed to " + cmbFormat.Text + " in " + folderPath;
         }
 
         private void deleteTempFiles(int num)
