@@ -40,9 +40,10 @@ namespace Aspose.Words
 
         public Document(string strFileName)
         {
-            if (File.ReadAllText(strFileName).StartsWith("{\\rtf"))
+            string strText = File.ReadAllText(strFileName);
+            if (strText.StartsWith("{\\rtf"))
             {
-                string strHtml = RtfPipe.Rtf.ToHtml(File.ReadAllText(strFileName));
+                string strHtml = RtfPipe.Rtf.ToHtml(strText);
                 foreach (Match paragraph in Regex.Matches(strHtml, @"<p\b[^>]*>(.*?)</p>", RegexOptions.Singleline))
                 {
                     List<object> inlines = new List<object>();
