@@ -183,8 +183,11 @@ namespace DOCXMigrator.Tests
 
             string strBad = Path.Combine(strFolder, "notes.epub");
             File.WriteAllText(strBad, "not a book");
-            Convert(0, false, strBad, WriteEpub("next", "<p>Still here</p>"));
+            string strStatus = Convert(0, false, strBad, WriteEpub("next", "<p>Still here</p>")).lblStatus.Text;
 
+            Assert.Contains("Not converted: notes.epub", strStatus);
+            Assert.DoesNotContain("next.epub", strStatus);
+            Assert.Contains("Not converted: notes.epub", Convert(4, false, strBad).lblStatus.Text);
             Assert.False(File.Exists(Output("notes", "Converted.pdf")));
             Assert.Contains("Still", PdfText(Output("next", "Converted.pdf")));
         }

@@ -52,7 +52,7 @@ namespace DOCXMigrator
             btnConvert.SetBounds(440, 312, 108, 30);
             btnConvert.Text = "Convert";
             btnConvert.Click += btnConvert_Click;
-            lblStatus.SetBounds(12, 318, 420, 20);
+            lblStatus.SetBounds(12, 318, 420, 40);
 
             this.Controls.AddRange(new Control[] { lstFiles, btnAddFiles, lblOutputFolder, txtOutputFolder, btnBrowse, lblFormat, cmbFormat, lblEmailAddress, txtEmailAddress, chkRemoveEmptyPages, btnConvert, lblStatus });
         }

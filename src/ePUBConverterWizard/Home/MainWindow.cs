@@ -263,6 +263,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             }
             catch
             {
+                throw;
             }
 
             if (File.Exists(strEMLPath))
@@ -311,6 +312,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             }
             catch
             {
+                throw;
             }
 
             if (File.Exists(strEMLPath))
@@ -359,6 +361,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             }
             catch
             {
+                throw;
             }
 
             if (File.Exists(strPSTPath))
@@ -623,7 +626,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             }
         }
     }
-    catch { }
+    catch { throw; }
 }
 
 
@@ -669,6 +672,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
             string folderPath = txtOutputFolder.Text.Trim().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             int iSavingType = cmbFormat.SelectedIndex;
             int num = 0;
+            string strFailed = string.Empty;
             Aspose.Email.Storage.Pst.PersonalStorage personalStorage = null;
 
             if (iSavingType == 6)
@@ -684,13 +688,20 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
                     Directory.CreateDirectory(Path.Combine(strBookFolder, @"Converted_" + num.ToString()));
                 Directory.CreateDirectory(strBookFolder);
 
-                ReadFolderStructure(num, iSavingType, personalStorage == null ? null : personalStorage.RootFolder, folderPath, strTreePath, Path.GetDirectoryName(strTreePath));
+                try
+                {
+                    ReadFolderStructure(num, iSavingType, personalStorage == null ? null : personalStorage.RootFolder, folderPath, strTreePath, Path.GetDirectoryName(strTreePath));
+                }
+                catch (Exception ex)
+                {
+                    strFailed += Environment.NewLine + "Not converted: " + Path.GetFileName(strTreePath) + " (" + ex.Message + ")";
+                }
             }
 
             if (personalStorage != null)
                 personalStorage.Dispose();
 
-            lblStatus.Text = num.ToString() + " file(s) processed to " + cmbFormat.Text + " in " + folderPath;
+            lblStatus.Text = num.ToString() + " file(s) processed to " + cmbFormat.Text + " in " + folderPath + strFailed;
         }
 
         private void deleteTempFiles(int num)
