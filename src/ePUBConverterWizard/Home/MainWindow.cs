@@ -31,11 +31,11 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         if (intFileName != -1)
         {
             intFileName = intFileName + 1;
-            strFileName = strTreePath.ToString().Substring(intFileName);
-            intFileName = strFileName.ToString().LastIndexOf('.');
+            strFileName = strTreePath.Substring(intFileName);
+            intFileName = strFileName.LastIndexOf('.');
 
             if (intFileName != -1)
-                strFileName = strFileName.ToString().Substring(0, intFileName);
+                strFileName = strFileName.Substring(0, intFileName);
         }
 
         string strConversionPath = folderPath + @"eBookConverter_" + num.ToString() + @"\\Converted.doc";
@@ -58,7 +58,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
                 if (pdfFocus.PageCount > 0)
                 {
-                    int intResult = pdfFocus.ToWord(strConversionPath);
+                    pdfFocus.ToWord(strConversionPath);
                     strTreePath = strConversionPath;
                 }
 
@@ -140,7 +140,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
             if (pdfFocus.PageCount > 0)
             {
-                int intResult = pdfFocus.ToHtml(strOutputPath);
+                pdfFocus.ToHtml(strOutputPath);
             }
 
             pdfFocus.ClosePdf();
@@ -189,7 +189,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
             if (pdfFocus.PageCount > 0)
             {
-                int intResult = pdfFocus.ToText(strOutputPath);
+                pdfFocus.ToText(strOutputPath);
             }
 
             pdfFocus.ClosePdf();
@@ -240,7 +240,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
                 pdfFocus.WordOptions.Format = SautinSoft.PdfFocus.CWordOptions.eWordDocument.Rtf;
 
                 //Convert a PDF file to Microsoft Word... 
-                int intResult = pdfFocus.ToWord(strOutputPath);
+                pdfFocus.ToWord(strOutputPath);
             }
 
             pdfFocus.ClosePdf();
@@ -551,7 +551,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
             if (pdfFocus.PageCount > 0)
             {
-                int intResult = pdfFocus.ToWord(strOutputPath);
+                pdfFocus.ToWord(strOutputPath);
             }
 
             pdfFocus.ClosePdf();
@@ -602,7 +602,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
                 pdfFocus.WordOptions.Format = SautinSoft.PdfFocus.CWordOptions.eWordDocument.Docx;
 
                 //Convert a PDF file to Microsoft Word... 
-                int intResult = pdfFocus.ToWord(strOutputPath);
+                pdfFocus.ToWord(strOutputPath);
             }
 
             pdfFocus.ClosePdf();
