@@ -443,75 +443,75 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 11) //Word to PNG
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.png";
+            string strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.png";
 
-            if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.png";
+            if (File.Exists(strImagePath))
+                strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.png";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Png);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
             using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
-            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strImagePath))
             {
                 epubRenderer.Render(imageDevice, fileStream);
             }
         }
         else if (iSavingType == 12) //Word to TIFF
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.tiff";
+            string strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.tiff";
 
-            if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.tiff";
+            if (File.Exists(strImagePath))
+                strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.tiff";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Tiff);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
             using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
-            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strImagePath))
             {
                 epubRenderer.Render(imageDevice, fileStream);
             }
         }
         else if (iSavingType == 13) //Word to GIF
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.gif";
+            string strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.gif";
 
-            if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.gif";
+            if (File.Exists(strImagePath))
+                strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.gif";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Gif);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
             using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
-            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strImagePath))
             {
                 epubRenderer.Render(imageDevice, fileStream);
             }
         }
         else if (iSavingType == 14) //Word to BMP
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.bmp";
+            string strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.bmp";
 
-            if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.bmp";
+            if (File.Exists(strImagePath))
+                strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.bmp";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Bmp);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
             using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
-            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strImagePath))
             {
                 epubRenderer.Render(imageDevice, fileStream);
             }
         }
         else if (iSavingType == 15) //Word to WEBP
         {
-            string strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.webp";
+            string strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.webp";
 
-            if (File.Exists(strPDFPath))
-                strPDFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.webp";
+            if (File.Exists(strImagePath))
+                strImagePath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted_" + num.ToString() + @"\\Converted.webp";
 
             Aspose.Html.Rendering.Image.ImageRenderingOptions imgOptions = new Aspose.Html.Rendering.Image.ImageRenderingOptions(Aspose.Html.Rendering.Image.ImageFormat.Webp);
             using (var fileStream = System.IO.File.OpenRead(strTreePath))
             using (var epubRenderer = new Aspose.Html.Rendering.EpubRenderer())
-            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strPDFPath))
+            using (var imageDevice = new Aspose.Html.Rendering.Image.ImageDevice(imgOptions, strImagePath))
             {
                 epubRenderer.Render(imageDevice, fileStream);
             }
