@@ -255,20 +255,20 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 4) //Word to EML
         {
-            string strEMLPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
+            string strRTFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
             try
             {
                 Document doc = new Document(strTreePath);
-                doc.Save(strEMLPath, Aspose.Words.SaveFormat.Rtf);
+                doc.Save(strRTFPath, Aspose.Words.SaveFormat.Rtf);
             }
             catch
             {
                 throw;
             }
 
-            if (File.Exists(strEMLPath))
+            if (File.Exists(strRTFPath))
             {
-                objstrRTFRead = new StreamReader(strEMLPath, Encoding.UTF8);
+                objstrRTFRead = new StreamReader(strRTFPath, Encoding.UTF8);
                 mapiMessage = Aspose.Email.Mapi.MapiMessage.FromFile(Application.StartupPath + @"//eml_converter.msg");
                 mapiMessage.BodyRtf = objstrRTFRead.ReadToEnd();
                 mapiMessage.Subject = strFileName;
@@ -292,7 +292,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
                 try
                 {
-                    File.Delete(strEMLPath);
+                    File.Delete(strRTFPath);
                     File.Delete(strEMLPath1);
                 }
                 catch
@@ -304,20 +304,20 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 5) //Word to MSG
         {
-            string strEMLPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
+            string strRTFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
             try
             {
                 Document doc = new Document(strTreePath);
-                doc.Save(strEMLPath, Aspose.Words.SaveFormat.Rtf);
+                doc.Save(strRTFPath, Aspose.Words.SaveFormat.Rtf);
             }
             catch
             {
                 throw;
             }
 
-            if (File.Exists(strEMLPath))
+            if (File.Exists(strRTFPath))
             {
-                objstrRTFRead = new StreamReader(strEMLPath, Encoding.UTF8);
+                objstrRTFRead = new StreamReader(strRTFPath, Encoding.UTF8);
                 mapiMessage = Aspose.Email.Mapi.MapiMessage.FromFile(Application.StartupPath + @"//eml_converter.msg");
                 mapiMessage.BodyRtf = objstrRTFRead.ReadToEnd();
                 mapiMessage.Subject = strFileName;
@@ -341,7 +341,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
                 try
                 {
-                    File.Delete(strEMLPath);
+                    File.Delete(strRTFPath);
                     File.Delete(strEMLPath1);
                 }
                 catch
@@ -353,20 +353,20 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
         }
         else if (iSavingType == 6) //Word to PST
         {
-            string strPSTPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
+            string strRTFPath = folderPath + @"eBookConverter_" + strFileName + @"\\Converted.rtf";
             try
             {
                 Document doc = new Document(strTreePath);
-                doc.Save(strPSTPath, Aspose.Words.SaveFormat.Rtf);
+                doc.Save(strRTFPath, Aspose.Words.SaveFormat.Rtf);
             }
             catch
             {
                 throw;
             }
 
-            if (File.Exists(strPSTPath))
+            if (File.Exists(strRTFPath))
             {
-                objstrRTFRead = new StreamReader(strPSTPath, Encoding.UTF8);
+                objstrRTFRead = new StreamReader(strRTFPath, Encoding.UTF8);
                 mapiMessage = Aspose.Email.Mapi.MapiMessage.FromFile(Application.StartupPath + @"//eml_converter.msg");
                 mapiMessage.BodyRtf = objstrRTFRead.ReadToEnd();
                 mapiMessage.Subject = strFileName;
@@ -389,7 +389,7 @@ public void ReadFolderStructure(int num, int iSavingType, Aspose.Email.Storage.P
 
                 try
                 {
-                    File.Delete(strPSTPath);
+                    File.Delete(strRTFPath);
                     File.Delete(strEMLPath1);
                 }
                 catch
